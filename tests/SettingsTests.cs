@@ -47,7 +47,10 @@ public class SettingsTests : HostTest
         Assert.Empty(Controllers);
         Set(view, "enabled", true);
         Assert.Single(Controllers);
+        Set(view, "enabled", false);
         view.ParserParams.Controls.Single(c => c.Id == "OnResetClick").Click();
+        Assert.Single(Controllers);
+        Assert.Equal(true, Value(view, "enabled"));
         Assert.True(ModSettings.instance.showText);
         Assert.False(ModSettings.instance.coloredText);
         Assert.Equal(true, Value(view, "showText"));

@@ -99,6 +99,7 @@ namespace PrireLio
         private void OnResetClick()
         {
             ModSettings.instance.enabled = true;
+            Plugin.enabled = true;
             ModSettings.instance.showText = true;
             ModSettings.instance.coloredText = false;
             ModSettings.instance.coloredTextOnLowEnergy = true;
