@@ -7,19 +7,19 @@ class ModSettings
     public static IPA.Config.Config config { get; set; }
 
     /// <summary>
-    /// The property is virtual so the generated config wrapper can hook into it and record changes;
-    /// the other members are not.
+    /// The properties are virtual so the generated config wrapper can hook into them, loading,
+    /// saving and recording changes.
     /// </summary>
     public virtual bool enabled { get => enable; set => enable = value; }
-    public bool showText { get => _showText; set => _showText = value; }
-    public bool coloredText { get => _coloredText; set => _coloredText = value; }
-    public bool coloredTextOnLowEnergy { get => _coloredTextOnLowEnergy; set => _coloredTextOnLowEnergy = value; }
-    public float textOffsetX { get => _textOffsetX; set => _textOffsetX = value; }
-    public float textOffsetY { get => _textOffsetY; set => _textOffsetY = value; }
-    public float textOffsetZ { get => _textOffsetZ; set => _textOffsetZ = value; }
-    public float textSize { get => _textSize; set => _textSize = value; }
-    public bool italicText { get => _italicText; set => _italicText = value; }
-    public bool noSkew { get => _noSkew; set => _noSkew = value; }
+    public virtual bool showText { get => _showText; set => _showText = value; }
+    public virtual bool coloredText { get => _coloredText; set => _coloredText = value; }
+    public virtual bool coloredTextOnLowEnergy { get => _coloredTextOnLowEnergy; set => _coloredTextOnLowEnergy = value; }
+    public virtual float textOffsetX { get => _textOffsetX; set => _textOffsetX = value; }
+    public virtual float textOffsetY { get => _textOffsetY; set => _textOffsetY = value; }
+    public virtual float textOffsetZ { get => _textOffsetZ; set => _textOffsetZ = value; }
+    public virtual float textSize { get => _textSize; set => _textSize = value; }
+    public virtual bool italicText { get => _italicText; set => _italicText = value; }
+    public virtual bool noSkew { get => _noSkew; set => _noSkew = value; }
 
     /// <summary>
     /// These initial values act as defaults when the config holds no saved entry, for example text
