@@ -60,6 +60,7 @@ namespace PrireLio
 		{
 			Plugin.Log($"{name}: OnDestroy()");
 			instance = null; // This MonoBehaviour is being destroyed, so set the static instance property to null.
+			if (_energyCounter != null) _energyCounter.gameEnergyDidChangeEvent -= OnEnergyChanged;
 
 		}
 		#endregion
