@@ -69,8 +69,7 @@ namespace PrireLio
 
             // Generated wraps the settings type so BSIPA can load and save its values; the saved
             // config must be in place before OnEnable reads ModSettings.instance.
-            ModSettings conf = config.Generated<ModSettings>();
-            ModSettings.instance = conf;
+            ModSettings.instance = config.Generated<ModSettings>();
             ModSettings.config = config;
             Log("Config loaded");
         }
